@@ -29,6 +29,19 @@ namespace IxnoVik.App.ViewModels
             _confirm = confirm;
         }
 
+        /// <summary>
+        /// True while the time of day is within today's chat opening hours; read when the page binds.
+        /// </summary>
+        public bool IsChatOpen
+        {
+            get
+            {
+                var hours = _chat.GetOpeningHoursByDay(DateTime.Now.DayOfWeek);
+                var now = DateTime.Now.TimeOfDay.TotalHours;
+                return now >= hours.Open && now < hours.Close;
+            }
+        }
+
         public ICommand Call => new Command(OnCall);
 
         public ICommand ShowChat => new Command(OnShowChat);

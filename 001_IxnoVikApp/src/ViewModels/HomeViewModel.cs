@@ -4,6 +4,7 @@ using IxnoVik.App.Views;
 using Plugin.Messaging;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Input;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -181,7 +182,10 @@ namespace IxnoVik.App.ViewModels
             PolicyNumber = _auth.PolicyNumber;
             PostCode = _auth.Postcode;
             if (!IsLoggedIn)
+            {
+                ShowUpcomingAppointment = false;
                 return;
+            }
 
             // A logged-in user with no policy number counts as inactive.
             IsInactiveUser = IsLoggedIn && _auth.PolicyNumber == null ? true : false;
@@ -189,6 +193,20 @@ namespace IxnoVik.App.ViewModels
             if (IsLoggedIn)
                 ShowProductLink = true;
 
+            // The next booked slot still to come, if any; a failed load hides the banner.
+            _appointments.GetAsync().ContinueWith(t => Device.BeginInvokeOnMainThread(() =>
+            {
+                var next = t.IsFaulted || t.IsCanceled ? null : t.Result.SelectMany(p => p.ClaimJobs)
+                    .Where(c => c.AppointmentDate != default(DateTime) && c.AppointmentDate >= DateTime.Now)
+                    .OrderBy(c => c.AppointmentDate).FirstOrDefault();
+                if (next != null)
+                    Appointment = new Appointment
+                    {
+                        Date = next.AppointmentDate.ToString("dddd d MMMM, HH:mm"),
+                        Description = string.IsNullOrEmpty(next.DisplayJobStatus) ? next.JobStatus : next.DisplayJobStatus
+                    };
+                ShowUpcomingAppointment = next != null;
+            }));
         }
 
         /// <summary>

@@ -1,7 +1,4 @@
-using IxnoVik.App.Alerts;
-using IxnoVik.App.Extentions;
 using IxnoVik.App.Helpers;
-using IxnoVik.App.Services;
 using IxnoVik.App.ViewModels;
 using System;
 using System.Threading.Tasks;

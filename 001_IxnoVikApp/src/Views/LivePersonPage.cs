@@ -1,4 +1,3 @@
-using IxnoVik.App.Extentions;
 using IxnoVik.App.Helpers;
 using IxnoVik.App.Models;
 using Plugin.Messaging;

@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using BottomBar.XamarinForms;
 using IxnoVik.App.Helpers;
+using IxnoVik.App.ViewModels;
 using Xamarin.Forms;
 
 // ReSharper disable VirtualMemberCallInConstructor
@@ -21,6 +22,7 @@ namespace IxnoVik.App.Views
         private readonly IVersionService _version = DependencyService.Get<IVersionService>();
         private readonly IWebAddressService _WebAddressService = DependencyService.Get<IWebAddressService>();
         private readonly TaskCompletionSource<bool> _pinCompletionSource = new TaskCompletionSource<bool>();
+        private bool _pinAsked;
 
         public MainPage()
         {
@@ -47,6 +49,25 @@ namespace IxnoVik.App.Views
 
             MessagingCenter.Subscribe<Application, string>(this, "Uri", DoAppLink);
             MessagingCenter.Subscribe<AuthService>(this, "CredentialsUpdated", ResetTabs);
+        }
+
+        /// <summary>
+        /// The first time the tabs appear with a logged-in user, the PIN is asked before anything
+        /// else; the modal closes once the PIN page completes (false: already logged out and sent
+        /// home by the PIN page).
+        /// </summary>
+        protected override async void OnAppearing()
+        {
+            base.OnAppearing();
+            if (_pinAsked || !_auth.IsLoggedIn)
+            {
+                return;
+            }
+
+            _pinAsked = true;
+            await Navigation.PushModalAsync(new NavigationPage(new PinPage(PinViewModel.EntryMode.Enter, _pinCompletionSource)));
+            await _pinCompletionSource.Task;
+            await Navigation.PopModalAsync();
         }
 
         protected override async void OnCurrentPageChanged()

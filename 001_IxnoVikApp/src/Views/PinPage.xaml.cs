@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using IxnoVik.App.Helpers;
-using IxnoVik.App.ControlExtensions;
 using IxnoVik.App.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -37,7 +36,7 @@ namespace IxnoVik.App.Views
 
             // Fingerprint is offered only when entering an existing PIN. The PIN controls stay
             // hidden until the biometric callback reports failure.
-            if (mode == PinViewModel.EntryMode.EnterPIN && _auth.UseFingerprint)
+            if (mode == PinViewModel.EntryMode.Enter && _auth.UseFingerprint)
             {
                 //lock the screen... hide action buttons
                 Controls.IsVisible = ForgotPin.IsVisible = false;

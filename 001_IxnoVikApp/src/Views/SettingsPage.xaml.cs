@@ -24,6 +24,7 @@ namespace IxnoVik.App.Views
             // Screen name is set on every appearance so that returning to this page records it
             // again.
             this.SetScreenName();
+            ((SettingsViewModel)BindingContext).Refresh();
         }
     }
 }

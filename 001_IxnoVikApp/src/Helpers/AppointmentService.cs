@@ -1,0 +1,32 @@
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Threading.Tasks;
+using IxnoVik.App.Models;
+using Newtonsoft.Json;
+using Xamarin.Forms;
+
+namespace IxnoVik.App.Helpers
+{
+    /// <summary>
+    /// Loads the customer's policies with their claim jobs and appointments from the site. A site
+    /// error is thrown as an exception.
+    /// </summary>
+    public class AppointmentService : IAppointmentService
+    {
+        private readonly IAuthService _auth = DependencyService.Get<IAuthService>();
+
+        public async Task<ICollection<Policy>> GetAsync()
+        {
+            var response = await Http.Client.PostAsync("uk/app/appointments", new FormUrlEncodedContent(
+                new Dictionary<string, string>
+                {
+                    { "surname", _auth.Surname },
+                    { "initial", _auth.Initial },
+                    { "policy_number", _auth.PolicyNumber },
+                    { "post_code", _auth.Postcode }
+                }));
+            response.EnsureSuccessStatusCode();
+            return JsonConvert.DeserializeObject<List<Policy>>(await response.Content.ReadAsStringAsync());
+        }
+    }
+}
