@@ -52,19 +52,24 @@ namespace IxnoVik.App.Views
         }
 
         /// <summary>
-        /// The first time the tabs appear with a logged-in user, the PIN is asked before anything
+        /// The first time the tabs appear, a logged-in user is asked for the PIN before anything
         /// else; the modal closes once the PIN page completes (false: already logged out and sent
         /// home by the PIN page).
         /// </summary>
         protected override async void OnAppearing()
         {
             base.OnAppearing();
-            if (_pinAsked || !_auth.IsLoggedIn)
+            if (_pinAsked)
             {
                 return;
             }
 
             _pinAsked = true;
+            if (!_auth.IsLoggedIn)
+            {
+                return;
+            }
+
             await Navigation.PushModalAsync(new NavigationPage(new PinPage(PinViewModel.EntryMode.Enter, _pinCompletionSource)));
             await _pinCompletionSource.Task;
             await Navigation.PopModalAsync();
