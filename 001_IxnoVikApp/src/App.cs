@@ -1,6 +1,9 @@
 using IxnoVik.App.Helpers;
 using IxnoVik.App.Views;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+[assembly: XamlCompilation(XamlCompilationOptions.Compile)]
 
 namespace IxnoVik.App
 {

@@ -248,7 +248,7 @@ public class Phone
                 var html = Regex.Replace(page.Html ?? "", @"<(script|style)[^>]*>.*?</\1>", "", RegexOptions.Singleline | RegexOptions.IgnoreCase);
                 html = WebUtility.HtmlDecode(Regex.Replace(Regex.Replace(html, @"<(br|/p|/h\d|/li|/div|/tr|/title)\b[^>]*>", "\n", RegexOptions.IgnoreCase), "<[^>]*>", ""));
                 o.AddRange(html.Split('\n').Select(l => Regex.Replace(l, @"\s+", " ").Trim()).Where(l => l.Length > 0).Select(l => new Item(l, null, web)));
-                o.AddRange(Regex.Matches(page.Html ?? "", "href=\"([^\"]*)\"").Select(m => new Item($"link: {m.Groups[1].Value}", null, web)));
+                o.AddRange(Regex.Matches(page.Html ?? "", "href=\"([^\"]*)\"").Select(m => new Item($"link: {WebUtility.HtmlDecode(m.Groups[1].Value)}", null, web)));
                 break;
             case Layout layout:
                 foreach (var child in layout.Children) Walk(child, o);
