@@ -91,7 +91,7 @@ public class Phone
                 Guard(action);
                 last = DateTime.UtcNow;
             }
-            else if (HttpService.InFlight == 0 && DateTime.UtcNow - last >= quiet) return;
+            else if (HttpService.InFlight == 0 && ThreadPool.PendingWorkItemCount == 0 && DateTime.UtcNow - last >= quiet) return;
         }
 
         Console.WriteLine("[phone] still busy after 20 s");

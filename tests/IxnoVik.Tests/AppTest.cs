@@ -49,7 +49,13 @@ public abstract class AppTest : IDisposable
         return screen;
     }
 
-    protected string EnterPin(string pin) => Do(pin.Select(c => "tap " + c).ToArray());
+    /// <summary>Taps the four digits and waits for the pad's check, which runs 195 ms after the last one.</summary>
+    protected string EnterPin(string pin)
+    {
+        var shown = Do(pin.Select(c => "tap " + c).ToArray());
+        Phone.Pump(TimeSpan.FromSeconds(1));
+        return shown[..shown.IndexOf("== ", StringComparison.Ordinal)] + Phone.Output() + Phone.Screen();
+    }
 
     /// <summary>Links Jane Smith's account from the Account tab and creates the PIN.</summary>
     protected string Link()
@@ -57,11 +63,16 @@ public abstract class AppTest : IDisposable
         Do("tap Account", "type Surname Smith", "type Initial J", "type PolicyNumber HC1000001", "type Postcode SW1A 1AA", "tap Next");
         EnterPin(Pin);
         EnterPin(Pin);
-        return Do("tap Not now", "tap Get started");
+        var screen = Do("tap Not now", "tap Get started");
+        // The link modal closes through a continuation on the thread pool.
+        Phone.Pump(TimeSpan.FromSeconds(1));
+        return screen;
     }
 
     public void Dispose()
     {
+        // Requests still running finish against this test's site, not the next one's.
+        Phone.Pump();
         // The phone's main-thread context is on this thread; the site stops outside it.
         Task.Run(() => Site.StopAsync()).GetAwaiter().GetResult();
         File.Delete(Settings);
