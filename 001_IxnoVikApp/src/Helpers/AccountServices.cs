@@ -15,13 +15,7 @@ namespace IxnoVik.App.Helpers
     {
         private readonly IAuthService _auth = DependencyService.Get<IAuthService>();
 
-        private Dictionary<string, string> Identity => new Dictionary<string, string>
-        {
-            { "surname", _auth.Surname },
-            { "initial", _auth.Initial },
-            { "policy_number", _auth.PolicyNumber },
-            { "post_code", _auth.Postcode }
-        };
+        private Dictionary<string, string> Identity => AuthService.Identity(_auth.Surname, _auth.Initial, _auth.PolicyNumber, _auth.Postcode);
 
         public Task<ContactDetails> GetContactDetailsAsync()
         {

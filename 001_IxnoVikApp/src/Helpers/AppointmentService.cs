@@ -18,13 +18,7 @@ namespace IxnoVik.App.Helpers
         public async Task<ICollection<Policy>> GetAsync()
         {
             var response = await Http.Client.PostAsync("uk/app/appointments", new FormUrlEncodedContent(
-                new Dictionary<string, string>
-                {
-                    { "surname", _auth.Surname },
-                    { "initial", _auth.Initial },
-                    { "policy_number", _auth.PolicyNumber },
-                    { "post_code", _auth.Postcode }
-                }));
+                AuthService.Identity(_auth.Surname, _auth.Initial, _auth.PolicyNumber, _auth.Postcode)));
             response.EnsureSuccessStatusCode();
             return JsonConvert.DeserializeObject<List<Policy>>(await response.Content.ReadAsStringAsync());
         }

@@ -210,7 +210,10 @@ namespace IxnoVik.App.Helpers
             return answer;
         }
 
-        private static Dictionary<string, string> Identity(string surname, string initial, string policyNumber, string postcode)
+        /// <summary>
+        /// The four identity fields every customer-data call sends.
+        /// </summary>
+        internal static Dictionary<string, string> Identity(string surname, string initial, string policyNumber, string postcode)
         {
             return new Dictionary<string, string>
             {
