@@ -143,6 +143,7 @@ public class Phone
             Enumerable.Reverse(_shown).Where(p => !chain.Contains(p)).ToList().ForEach(p => Guard(p.SendDisappearing));
             _shown = chain;
             chain.ForEach(p => p.IsPlatformEnabled = true);
+            chain.ForEach(p => p.Layout(new Rectangle(Point.Zero, Device.Info.ScaledScreenSize)));
             chain.ForEach(p => Guard(p.SendAppearing));
         }
 
@@ -299,9 +300,10 @@ public class Phone
                 Open(web, Regex.IsMatch(rest, "^[a-zA-Z][a-zA-Z0-9+.-]*:") ? rest : new Uri(new Uri(baseUrl), rest).ToString(), true, true);
                 break;
             case "back":
-                if ((ModalStack.LastOrDefault() ?? App.MainPage).SendBackButtonPressed()) break;
-                if (ModalStack.Count > 0) App.NavigationProxy.PopModalAsync();
-                else Console.WriteLine("[phone] back on the first screen: the app goes to the background");
+                if (!(ModalStack.LastOrDefault() ?? App.MainPage).SendBackButtonPressed()) Console.WriteLine("[phone] back not handled: the app goes to the background");
+                break;
+            case "swipe" when targets.OfType<CarouselViewControl>().FirstOrDefault() is CarouselViewControl carousel && carousel.Position < carousel.ItemsSource.Cast<object>().Count() - 1:
+                carousel.SetValueFromRenderer(CarouselViewControl.PositionProperty, carousel.Position + 1);
                 break;
             case "finger" when BiometricAuthenticateService.Waiting is Command<bool> scan:
                 BiometricAuthenticateService.Waiting = null;

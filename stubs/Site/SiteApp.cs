@@ -24,7 +24,8 @@ namespace IxnoVik.Site
             var app = b.Build();
 
             var path = dataFile ?? Path.Combine(Path.GetDirectoryName(typeof(SiteApp).Assembly.Location), "site-data.json");
-            var customers = JsonSerializer.Deserialize<SiteData>(File.ReadAllText(path), new JsonSerializerOptions { PropertyNamingPolicy = JsonNamingPolicy.SnakeCaseLower }).Customers;
+            var customers = JsonSerializer.Deserialize<SiteData>(Regex.Replace(File.ReadAllText(path), @"\{today\+(\d+)\}",
+                m => DateTime.Today.AddDays(int.Parse(m.Groups[1].Value)).ToString("yyyy-MM-dd")), new JsonSerializerOptions { PropertyNamingPolicy = JsonNamingPolicy.SnakeCaseLower }).Customers;
             var gate = new object();
             var access = new Dictionary<string, (string User, string Refresh, DateTime Expires)>();
             var refresh = new Dictionary<string, string>();

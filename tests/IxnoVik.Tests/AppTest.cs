@@ -15,6 +15,8 @@ namespace IxnoVik.Tests;
 public abstract class AppTest : IDisposable
 {
     protected const string Pin = "2580";
+    /// <summary>Jane Smith's booked appointment: the site books it 30 days after it starts, at 10:00.</summary>
+    protected static readonly string Booked = DateTime.Today.AddDays(30).ToString("dddd d MMMM") + ", 10:00";
     protected readonly WebApplication Site;
     protected readonly string Settings = Path.Combine(Path.GetTempPath(), $"ixnovik-{Guid.NewGuid():N}.json");
     protected Phone Phone;

@@ -25,7 +25,9 @@ public class ContactClaimsTests : AppTest
         Assert.Contains("Please enter a valid email address", screen);
         Assert.Contains("\"email\":\"jane.smith@example.com\"", SiteContactDetails());
 
-        Do("type Email jane.new@example.com", "type HomeNumber 01632960001", "tap Save");
+        screen = Do("type Email jane.new@example.com", "type HomeNumber 01632960001", "tap Save");
+        Assert.Contains("Thank you, your contact details have been updated.", screen);
+        Assert.Contains("Email: jane.new@example.com", screen);
         var site = SiteContactDetails();
         Assert.Contains("\"email\":\"jane.new@example.com\"", site);
         Assert.Contains("\"home_number\":\"01632960001\"", site);
@@ -41,7 +43,7 @@ public class ContactClaimsTests : AppTest
 
         screen = Do("back", "tap Check your appointments");
         Assert.Contains("# Boiler and Central Heating Cover · HC1000001", screen);
-        Assert.Contains("- Job J-5001 · Engineer booked · 10 Downing Street · Monday 15 March, 10:00", screen);
+        Assert.Contains("- Job J-5001 · Engineer booked · 10 Downing Street · " + Booked, screen);
         Assert.Contains("- Job J-5002 · OPEN · 10 Downing Street · Westminster\n", screen);
     }
 

@@ -11,8 +11,11 @@ public class PinTests : AppTest
     {
         Link();
         Assert.Contains("Enter your PIN", Start());
+        var screen = Do("back");
+        Assert.Contains("the app goes to the background", screen);
+        Assert.Contains("Enter your PIN", screen);
 
-        var screen = EnterPin(Pin);
+        screen = EnterPin(Pin);
         Assert.Contains("(HomePage)", screen);
         Assert.Contains("Policy number: HC1000001", screen);
     }

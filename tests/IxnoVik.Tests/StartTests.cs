@@ -24,6 +24,16 @@ public class StartTests : AppTest
         var screen = Do("tap Home");
         Assert.Contains("Policy number: HC1000001", screen);
         Assert.Contains("[Log out]", screen);
-        Assert.Contains("Monday 15 March, 10:00", screen);
+        Assert.Contains(Booked, screen);
+    }
+
+    [Fact]
+    public void TutorialSwipesThroughItsSlidesAndDoneLeavesIt()
+    {
+        Assert.Contains("(slide 1 of 4)", Do("tap Settings", "tap App tutorial"));
+        Assert.Contains("(slide 4 of 4)", Do("swipe", "swipe", "swipe"));
+        Assert.Contains("(slide 4 of 4)", Do("swipe"));
+
+        Assert.Contains("(SettingsPage)", Do("tap Done"));
     }
 }

@@ -70,7 +70,7 @@ namespace IxnoVik.App.Views
                 return;
             }
 
-            await Navigation.PushModalAsync(new NavigationPage(new PinPage(PinViewModel.EntryMode.Enter, _pinCompletionSource)));
+            await Navigation.PushModalAsync(new PinPage(PinViewModel.EntryMode.Enter, _pinCompletionSource));
             await _pinCompletionSource.Task;
             await Navigation.PopModalAsync();
         }
