@@ -63,11 +63,14 @@ public class Phone
         Pump();
     }
 
-    /// <summary>Runs one command, lets the app settle, and returns its output and the screen.</summary>
+    /// <summary>
+    /// Runs one command (or several split by " ; ", back to back as a quick finger would), lets the
+    /// app settle, and returns its output and the screen.
+    /// </summary>
     public string Do(string command)
     {
         Enter();
-        Guard(() => Command(command.Trim()));
+        foreach (var one in command.Split(" ; ")) Guard(() => Command(one.Trim()));
         Pump();
         return Output() + Screen();
     }

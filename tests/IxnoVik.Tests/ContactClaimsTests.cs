@@ -34,6 +34,27 @@ public class ContactClaimsTests : AppTest
     }
 
     [Fact]
+    public void ContactDetailsFailuresEndBusyAndNextGoodSaveClearsTheError()
+    {
+        Link();
+        var url = Site.Urls.First();
+        Do("tap Account");
+        Wait(() => Site.StopAsync());
+
+        var screen = Do("tap Update your contact details");
+        Assert.Contains("Sorry, something went wrong", screen);
+        Assert.DoesNotContain("(busy)", screen);
+        Do("type Email jane.new@example.com", "tap Save");
+
+        var again = SiteApp.Create(new[] { "--urls", url });
+        Wait(() => again.StartAsync());
+        try { screen = Do("tap Save"); }
+        finally { Wait(() => again.StopAsync()); }
+        Assert.Contains("Thank you, your contact details have been updated.", screen);
+        Assert.DoesNotContain("Sorry, something went wrong", screen);
+    }
+
+    [Fact]
     public void ClaimsOpenClaimPageForCustomerAndListClaimJobs()
     {
         Link();

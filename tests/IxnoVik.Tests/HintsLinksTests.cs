@@ -64,5 +64,8 @@ public class HintsLinksTests : AppTest
         Do("tap ic_close_white_24dp");
         Assert.Contains("tabs: Home | Account | *Claims* |", AppLink("create-claim"));
         Assert.Contains("tabs: *Home* |", AppLink("/home/"));
+        screen = AppLink("settings");
+        Assert.DoesNotContain("[crash]", screen);
+        Assert.Contains("Unknown app link: settings", screen);
     }
 }

@@ -52,6 +52,18 @@ public class LinkAccountTests : AppTest
         Assert.False(vm.ShowLink);
     }
 
+    [Fact]
+    public void SkipThenBackOrSkipAgainClosesLinkPageOnce()
+    {
+        foreach (var quick in new[] { "tap Skip ; back", "tap Skip ; tap Skip" })
+        {
+            Assert.Contains("(LinkAccountPage)", Do("tap Account"));
+            var screen = Do(quick);
+            Assert.DoesNotContain("[crash]", screen);
+            Assert.Contains("tabs: *Home* |", screen);
+        }
+    }
+
     [Theory]
     [InlineData("Brown", "A", "HC1000002", "M1 1AE", "We couldn't find an active policy with these details")]
     [InlineData("Green", "P", "HC1000003", "B1 1AA", "This policy has been cancelled")]

@@ -18,6 +18,11 @@ public class PinTests : AppTest
         screen = EnterPin(Pin);
         Assert.Contains("(HomePage)", screen);
         Assert.Contains("Policy number: HC1000001", screen);
+
+        Start();
+        Do("tap 2 ; tap 5 ; tap 8 ; tap 0 ; tap 1");
+        Phone.Pump(TimeSpan.FromSeconds(1));
+        Assert.Contains("(HomePage)", Phone.Screen());
     }
 
     [Fact]

@@ -1,3 +1,4 @@
+using IxnoVik.App.Behaviors;
 using IxnoVik.App.Helpers;
 using IxnoVik.App.Models;
 using IxnoVik.App.ViewModels;
@@ -81,6 +82,11 @@ public class RulesTests : AppTest
         Assert.Contains("== Find your stopcock (MarkdownPage) ==", screen);
         Assert.DoesNotContain("Still stuck?", screen);
 
+        screen = Do("back", "link local:hints/missing.md?title=Missing");
+        Assert.Contains("== Missing (MarkdownPage) ==", screen);
+        Assert.Contains("[analytics] error", screen);
+        Assert.DoesNotContain("(busy)", screen);
+
         Assert.Contains("(ContactUsPage)", Do("back", "link app:contact-us"));
         Do("tap ic_close_white_24dp");
 
@@ -106,6 +112,24 @@ public class RulesTests : AppTest
             hours.Today = new OpeningHours { Open = open, Close = close };
             Assert.Equal((open, close, expected), (open, close, new ContactUsViewModel(null, null, null).IsChatOpen));
         }
+    }
+
+    [Fact]
+    public void EntryBehaviorsNotifyIsMatchAndTakeNullTextAndNoRegex()
+    {
+        var entry = new Entry();
+        var match = new EntryMatchRegExp { Regex = "^[A-Z]$" };
+        var any = new EntryMatchRegExp();
+        entry.Behaviors.Add(match);
+        entry.Behaviors.Add(any);
+        entry.Behaviors.Add(new EntryValidation { MaxLength = 1, ToUpper = true });
+        var shown = new Label { BindingContext = match };
+        shown.SetBinding(Label.TextProperty, nameof(EntryMatchRegExp.IsMatch));
+
+        entry.Text = "j";
+        Assert.Equal(("J", "True", true), (entry.Text, shown.Text, any.IsMatch));
+        entry.Text = null;
+        Assert.Equal((null, "False", true), (entry.Text, shown.Text, any.IsMatch));
     }
 
     [Fact]

@@ -31,16 +31,13 @@ namespace IxnoVik.App.Behaviors
         void OnTextChanged(object sender, TextChangedEventArgs e)
         {
             var entry = (Entry)sender;
-            // Rebuilt on every keystroke; a null or invalid Regex throws here.
-            Regex regxp = new Regex(Regex);
-            // A null entry text makes IsMatch throw.
-            IsMatch = regxp.IsMatch(entry.Text);
+            // Rebuilt on every keystroke; an invalid Regex throws here, and no Regex matches anything.
+            Regex regxp = new Regex(Regex ?? string.Empty);
+            // A null entry text is matched as empty.
+            IsMatch = regxp.IsMatch(entry.Text ?? string.Empty);
         }
 
-        /// <summary>
-        /// Registered under the name "IsMatchProperty", not "IsMatch".
-        /// </summary>
         public static readonly BindableProperty IsMatchProperty =
-            BindableProperty.Create(nameof(IsMatchProperty), typeof(bool), typeof(EntryMatchRegExp), false);
+            BindableProperty.Create(nameof(IsMatch), typeof(bool), typeof(EntryMatchRegExp), false);
     }
 }

@@ -33,11 +33,11 @@ namespace IxnoVik.App.Behaviors
             var text = e.NewTextValue;
 
             // Over-long input reverts to the previous text rather than being cut.
-            if (e.NewTextValue.Length > MaxLength)
+            if (e.NewTextValue?.Length > MaxLength)
                 text = e.OldTextValue ?? string.Empty;
 
             if (ToUpper)
-                text = text.ToUpper();
+                text = text?.ToUpper();
 
             // Skipping when unchanged avoids a needless write back to the entry.
             if (text == e.NewTextValue)

@@ -7,8 +7,7 @@ using Xamarin.Forms;
 namespace IxnoVik.App.Helpers
 {
     /// <summary>
-    /// The home-screen banners from the bundled banners.json. HomeViewModel waits on this task on
-    /// the main thread, so it completes at once (ResourceService reads synchronously).
+    /// The home-screen banners from the bundled banners.json.
     /// </summary>
     public class BannerServices : IBannerServices
     {

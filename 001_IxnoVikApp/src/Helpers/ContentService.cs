@@ -31,9 +31,10 @@ namespace IxnoVik.App.Helpers
 
         public async Task<string> GetPoliciesAsync()
         {
-            // Relative path, resolved against the shared client's base address; the status code is
-            // not checked before reading the body.
+            // Relative path, resolved against the shared client's base address; an error status
+            // throws before the body is read.
             var response = await Http.Client.PostAsync("uk/app/policies", FormData);
+            response.EnsureSuccessStatusCode();
             return await response.Content.ReadAsStringAsync();
         }
 
@@ -46,9 +47,10 @@ namespace IxnoVik.App.Helpers
 
         public async Task<string> GetClaimsAsync()
         {
-            // Unlike GetClaims, these values are inserted without URL encoding.
-            string url = string.Format("uk/ClaimsV3/make-a-claim?sc_device=IxnovikApp&policy_number={0}&initial={1}&surname={2}&post_code={3}", _auth.PolicyNumber, _auth.Initial, _auth.Surname, _auth.Postcode);
+            // As in GetClaims, the values are URL encoded.
+            string url = string.Format("uk/ClaimsV3/make-a-claim?sc_device=IxnovikApp&policy_number={0}&initial={1}&surname={2}&post_code={3}", WebUtility.UrlEncode(_auth.PolicyNumber), WebUtility.UrlEncode(_auth.Initial), WebUtility.UrlEncode(_auth.Surname), WebUtility.UrlEncode(_auth.Postcode));
             var response = await Http.Client.GetAsync(url);
+            response.EnsureSuccessStatusCode();
             return await response.Content.ReadAsStringAsync();
         }
     }

@@ -6,17 +6,16 @@ namespace IxnoVik.App.Helpers
 {
     /// <summary>
     /// Reads the data files embedded from src/Resources: "hints/boiler.md" is the resource
-    /// "IxnoVik.App.Resources.hints.boiler.md". The read is synchronous, so the task returned is
-    /// already complete and waiting on it never needs the main thread.
+    /// "IxnoVik.App.Resources.hints.boiler.md". A missing resource faults the task.
     /// </summary>
     public class ResourceService : IResourceService
     {
-        public Task<string> GetStringAsync(string path)
+        public async Task<string> GetStringAsync(string path)
         {
             using (Stream stream = typeof(ResourceService).GetTypeInfo().Assembly.GetManifestResourceStream("IxnoVik.App.Resources." + path.Replace('/', '.')))
             using (var reader = new StreamReader(stream))
             {
-                return Task.FromResult(reader.ReadToEnd());
+                return await reader.ReadToEndAsync();
             }
         }
     }

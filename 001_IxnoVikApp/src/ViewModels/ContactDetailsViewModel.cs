@@ -277,6 +277,7 @@ namespace IxnoVik.App.ViewModels
 
             AnalyticsHelper.LogButtonClickEventWith(AnalyticsHelper.CTAButton, "Confirm", "Confirm");
             IsBusy = true;
+            DidError = false;
 
             try
             {
@@ -346,8 +347,8 @@ namespace IxnoVik.App.ViewModels
                 {
                     if (t.IsCanceled || t.IsFaulted)
                     {
-                        // IsBusy is left true on this path; only the success path clears it.
                         DidError = true;
+                        IsBusy = false;
                         return;
                     }
 

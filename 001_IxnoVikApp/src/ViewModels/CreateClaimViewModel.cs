@@ -73,8 +73,9 @@ namespace IxnoVik.App.ViewModels
                     }
 
                     // The phone number is the path of the tel URI, such as "01632960000" from
-                    // "tel:01632960000".
-                    CrossMessaging.Current.PhoneDialer.MakePhoneCall(uri.AbsolutePath, uri.AbsolutePath);
+                    // "tel:01632960000". The answer may arrive off the UI thread, so the dialer is
+                    // started on the main thread.
+                    Device.BeginInvokeOnMainThread(() => CrossMessaging.Current.PhoneDialer.MakePhoneCall(uri.AbsolutePath, uri.AbsolutePath));
                 });
             }
 

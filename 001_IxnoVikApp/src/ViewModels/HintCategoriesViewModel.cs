@@ -3,6 +3,7 @@ using IxnoVik.App.Models.Hints;
 using IxnoVik.App.Views;
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -17,9 +18,10 @@ namespace IxnoVik.App.ViewModels
         public HintCategoriesViewModel(INavigation navigation)
         {
             _navigation = navigation;
-            // Categories is assigned from a continuation, and reading t.Result rethrows if loading
-            // failed.
-            _hintService.GetCategoriesAsync().ContinueWith(t => Categories = t.Result);
+            // Categories is assigned from a continuation; reading t.Result rethrows if loading
+            // failed, and that failure is logged.
+            _hintService.GetCategoriesAsync().ContinueWith(t => Categories = t.Result)
+                .ContinueWith(t => AnalyticsHelper.LogError("HintCategoriesViewModel", t.Exception.GetBaseException().Message), TaskContinuationOptions.OnlyOnFaulted);
         }
 
         public ICollection<Category> Categories { get => GetValue<ICollection<Category>>(); set => SetValue(value); }

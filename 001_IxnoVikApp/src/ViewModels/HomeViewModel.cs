@@ -31,12 +31,9 @@ namespace IxnoVik.App.ViewModels
             _navigation = navigation;
             _alert = alert;
             _confirm = confirm;
-            // The constructor blocks on the banner fetch, so the view model is not built until
-            // banners arrive, and a failed fetch throws out of the constructor as an
-            // AggregateException.
-            var bannerResponse = _banners.GetBannersAsync();
-            bannerResponse.Wait();
-            Banners = bannerResponse.Result;
+            // Banners are set on the main thread when the fetch completes; a failed fetch shows none.
+            _banners.GetBannersAsync().ContinueWith(t => Device.BeginInvokeOnMainThread(() =>
+                Banners = t.IsFaulted || t.IsCanceled ? null : t.Result));
 
             // Any "CredentialsUpdated" message from AuthService re-reads login state, so the bound
             // fields follow the auth service without polling.

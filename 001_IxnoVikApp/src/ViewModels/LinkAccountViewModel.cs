@@ -71,8 +71,7 @@ namespace IxnoVik.App.ViewModels
                     return;
                 }
 
-                // The initial pattern is unanchored, so any value containing an uppercase letter
-                // passes, e.g. "jA".
+                // The initial is one capital letter.
                 var regex = new Regex(InitialRegEx);
 
                 if (!regex.IsMatch(value))
@@ -305,6 +304,7 @@ namespace IxnoVik.App.ViewModels
             {
                 // Any exception, network or navigation alike, is treated as a technical error and
                 // offers the same support call.
+                Error = LinkAccountResources.UnknownResponseError;
                 callIxnoVik = await _confirm(LinkAccountResources.AlertTitle, LinkAccountResources.TechnicalErrorMessage, LinkAccountResources.CallIxnovik, LinkAccountResources.Cancel);
                 ShowError = true;
             }
@@ -320,9 +320,9 @@ namespace IxnoVik.App.ViewModels
 
         private void OnSkip()
         {
-            // Completes the waiting caller with false to mean the user skipped; SetResult throws
-            // if the source was already completed.
-            _completionSource.SetResult(false);
+            // Completes the waiting caller with false to mean the user skipped; a source already
+            // completed stays as it is.
+            _completionSource.TrySetResult(false);
             AnalyticsHelper.LogButtonClickEventWith(AnalyticsHelper.CTAButton, "Link account Skip Step", "Skip Step");
         }
 
@@ -336,7 +336,7 @@ namespace IxnoVik.App.ViewModels
         /// whitespace.
         /// </summary>
         private const string SurnameRegEx = @"^[a-zA-Z\-\'\u2019\s]{2,128}$";
-        private const string InitialRegEx = "[A-Z]";
+        private const string InitialRegEx = "^[A-Z]$";
         /// <summary>
         /// Static colours are read from application resources on first use of the type, so
         /// Application.Current must already hold these keys.

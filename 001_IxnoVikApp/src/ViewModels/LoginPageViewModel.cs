@@ -339,8 +339,8 @@ namespace IxnoVik.App.ViewModels
         }
 
         /// <summary>
-        /// Only a count of exactly 1 acts. The count goes back to 0 once SetResult returns or
-        /// throws, ready for the next tap.
+        /// Only a count of exactly 1 acts. The count goes back to 0 once the source is set, or
+        /// setting it throws, ready for the next tap.
         /// </summary>
         private async void OnSkip()
         {
@@ -349,9 +349,9 @@ namespace IxnoVik.App.ViewModels
             {
                 try
                 {
-                    // SetResult throws if the source already has a result, for example after a
-                    // repeat Skip. That case is reported through the alert.
-                    _completionSource.SetResult(false);
+                    // A source that already has a result, for example after a repeat Skip, is
+                    // left as it is.
+                    _completionSource.TrySetResult(false);
 
                     ClickedOnSkipCount = 0;
                 }

@@ -4,6 +4,7 @@ using IxnoVik.App.Views;
 using System;
 using System.Net.Http;
 using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 
@@ -20,13 +21,14 @@ namespace IxnoVik.App.ViewModels
 
         public MarkdownViewModel(string path, string baseUrl, string title, bool noFooter = false)
         {
-            // IsLoading is set to true here and is not cleared anywhere in this class.
+            // IsLoading is set to true here; the page clears it once the content is shown, and a
+            // failed load clears it below.
             IsLoading = true;
             Title = title;
             _baseUrl = baseUrl;
 
             // Loading runs as a continuation, so the constructor returns before any content
-            // exists. t.Result rethrows if the fetch failed.
+            // exists. t.Result rethrows if the fetch failed, and that failure is logged.
             _resources.GetStringAsync(path).ContinueWith(async t =>
             {
                 string markdown = t.Result;
@@ -44,7 +46,11 @@ namespace IxnoVik.App.ViewModels
                 {
                     Source = new HtmlWebViewSource { BaseUrl = baseUrl, Html = html };
                 });
-            });
+            }).Unwrap().ContinueWith(t =>
+            {
+                AnalyticsHelper.LogError("MarkdownViewModel", t.Exception.GetBaseException().Message);
+                Device.BeginInvokeOnMainThread(() => IsLoading = false);
+            }, TaskContinuationOptions.OnlyOnFaulted);
         }
 
         #region Bindables

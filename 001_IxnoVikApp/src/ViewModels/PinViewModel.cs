@@ -253,10 +253,15 @@ namespace IxnoVik.App.ViewModels
 
         /// <summary>
         /// The four flags act as digit slots that fill in order. Filling the fourth slot triggers
-        /// Complete, and any further keys are appended without another check.
+        /// Complete, and further keys are ignored until Complete resets the pad.
         /// </summary>
         private async void OnKeyPress(string key)
         {
+            if (HasNo4)
+            {
+                return;
+            }
+
             Pin += key;
 
             if (!HasNo1)

@@ -26,7 +26,7 @@ namespace IxnoVik.App.Views
             }
         }
         public static readonly BindableProperty DateProperty = BindableProperty.Create(
-            "DateProperty", typeof(string), typeof(AppointmentBanner), null, BindingMode.TwoWay,
+            "Date", typeof(string), typeof(AppointmentBanner), null, BindingMode.TwoWay,
             propertyChanged: (sender, oldValue, newValue) => ((AppointmentBanner) sender).SetDate((string) newValue));
 
         public string Date

@@ -63,7 +63,7 @@ namespace IxnoVik.App.Views
         /// </summary>
         protected override bool OnBackButtonPressed()
         {
-            _completionSource?.SetResult(false);
+            _completionSource?.TrySetResult(false);
             return true;
         }
 

@@ -178,7 +178,7 @@ namespace IxnoVik.App.Views
         {
             // get rid of extra '/'
             url = url.Trim('/');
-            // Trimming both ends lets "/faq/" match "faq". Any path not listed throws.
+            // Trimming both ends lets "/faq/" match "faq". Any path not listed is logged and ignored.
             switch (url)
             {
                 case "contact-us":
@@ -201,7 +201,8 @@ namespace IxnoVik.App.Views
                     CurrentPage = Children[0];
                     break;
                 default:
-                    throw new NotSupportedException("Unknown app link: " + url);
+                    AnalyticsHelper.LogError("MainPage.DoAppLink", "Unknown app link: " + url);
+                    break;
             }
         }
 
