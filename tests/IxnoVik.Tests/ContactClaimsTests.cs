@@ -11,6 +11,15 @@ public class ContactClaimsTests : AppTest
         new FormUrlEncodedContent(new Dictionary<string, string> { ["surname"] = "Smith", ["initial"] = "J", ["policy_number"] = "HC1000001", ["post_code"] = "SW1A 1AA" })))
         .Content.ReadAsStringAsync()).Result;
 
+    /// <summary>Runs the command with the site started again at its address, then stops it.</summary>
+    string DoWithSiteBack(string url, string command)
+    {
+        var again = SiteApp.Create(new[] { "--urls", url });
+        Wait(() => again.StartAsync());
+        try { return Do(command); }
+        finally { Wait(() => again.StopAsync()); }
+    }
+
     [Fact]
     public void ContactDetailsLoadFromSiteBlockInvalidEmailAndSaveValidOnes()
     {
@@ -46,10 +55,7 @@ public class ContactClaimsTests : AppTest
         Assert.DoesNotContain("(busy)", screen);
         Do("type Email jane.new@example.com", "tap Save");
 
-        var again = SiteApp.Create(new[] { "--urls", url });
-        Wait(() => again.StartAsync());
-        try { screen = Do("tap Save"); }
-        finally { Wait(() => again.StopAsync()); }
+        screen = DoWithSiteBack(url, "tap Save");
         Assert.Contains("Thank you, your contact details have been updated.", screen);
         Assert.DoesNotContain("Sorry, something went wrong", screen);
     }
@@ -80,10 +86,7 @@ public class ContactClaimsTests : AppTest
         Assert.Contains("Sorry, we couldn't load your appointments.", screen);
         Assert.Contains("[Try again]", screen);
 
-        var again = SiteApp.Create(new[] { "--urls", url });
-        Wait(() => again.StartAsync());
-        try { screen = Do("tap Try again"); }
-        finally { Wait(() => again.StopAsync()); }
+        screen = DoWithSiteBack(url, "tap Try again");
         Assert.DoesNotContain("Sorry", screen);
         Assert.Contains("- Job J-5001", screen);
     }
