@@ -21,17 +21,12 @@ namespace IxnoVik.App.ViewModels
         public void OnClosed()
         {
             _reviewTimer?.Cancel();
+            MessagingCenter.Unsubscribe<AuthService>(this, "CredentialsUpdated");
         }
 
         public CreateClaimViewModel(DisplayConfirm confirm)
         {
             _confirm = confirm;
-            // Reloads the claim page whenever AuthService reports new credentials.
-            MessagingCenter.Subscribe<AuthService>(this, "CredentialsUpdated", async (sender) =>
-            {
-                await RefreshSourceAsync();
-            });
-
             var _ = _auth.IsLoggedIn;
         }
 
@@ -40,6 +35,13 @@ namespace IxnoVik.App.ViewModels
         /// </summary>
         public void LoadPage()
         {
+            // While the page is shown, it reloads whenever AuthService reports new credentials;
+            // OnClosed stops that when the page disappears.
+            MessagingCenter.Subscribe<AuthService>(this, "CredentialsUpdated", async (sender) =>
+            {
+                await RefreshSourceAsync();
+            });
+
             RefreshSourceAsync().ConfigureAwait(false);
         }
 
