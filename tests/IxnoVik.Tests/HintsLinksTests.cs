@@ -34,7 +34,7 @@ public class HintsLinksTests : AppTest
     {
         var root = AppContext.BaseDirectory;
         while (!File.Exists(Path.Combine(root, "IxnoVik.sln"))) root = Path.GetDirectoryName(root);
-        var today = JsonDocument.Parse(File.ReadAllText(Path.Combine(root, "001_IxnoVikApp/src/Resources/OpeningHours.json")))
+        var today = JsonDocument.Parse(File.ReadAllText(Path.Combine(root, "IxnoVik.App/src/Resources/OpeningHours.json")))
             .RootElement.GetProperty(DateTime.Now.DayOfWeek.ToString().ToLowerInvariant());
         var hour = DateTime.Now.TimeOfDay.TotalHours;
         var open = hour >= today.GetProperty("open").GetDouble() && hour < today.GetProperty("close").GetDouble();
