@@ -18,7 +18,7 @@ namespace IxnoVik.App.Helpers
         string FastTrack { get; }
         string ChangeUsername { get; }
         string ChangePassword { get; }
-        string Ketchup { get; }
+        string Blog { get; }
         string Faqs { get; }
         string Survey { get; }
         string LogClaim { get; }

@@ -3,7 +3,7 @@ using Xamarin.Forms;
 namespace IxnoVik.App.Helpers
 {
 	/// <summary>
-	/// Absolute web links built from one site root, so changing HomePage moves all but Ketchup and
+	/// Absolute web links built from one site root, so changing HomePage moves all but Blog and
 	/// Survey.
 	/// </summary>
 	public class WebAddressService : IWebAddressService
@@ -23,7 +23,7 @@ namespace IxnoVik.App.Helpers
 		/// <summary>
 		/// Fixed http link that does not follow HomePage.
 		/// </summary>
-		public string Ketchup => $"http://www.homecover.example/uk/living";
+		public string Blog => $"http://www.homecover.example/uk/living";
 		/// <summary>
 		/// The platform value must start with "/" for the join to form a valid URL.
 		/// </summary>

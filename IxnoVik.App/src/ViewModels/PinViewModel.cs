@@ -362,7 +362,7 @@ namespace IxnoVik.App.ViewModels
                 return;
             }
 
-            var biomentricService = DependencyService.Get<IBiometricAuthenticateService>();
+            var biometricService = DependencyService.Get<IBiometricAuthenticateService>();
 
             // The PIN is saved before any navigation, so every branch below runs with the new PIN
             // already stored.
@@ -372,7 +372,7 @@ namespace IxnoVik.App.ViewModels
             {
                 _completionSource.SetResult(true);
             }
-            else if (biomentricService.IsBiometricEnabled())
+            else if (biometricService.IsBiometricEnabled())
             {
                 await _navigation.PushAsync(new EnableFingerprintPage(_completionSource));
             }

@@ -64,7 +64,7 @@ namespace IxnoVik.App.Views
 
         #endregion
 
-        #region Lavigation
+        #region Navigation
 
         protected override void OnAppearing()
         {

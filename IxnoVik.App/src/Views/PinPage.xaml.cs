@@ -89,7 +89,7 @@ namespace IxnoVik.App.Views
         }
 
 
-        private void ga(object sender, EventArgs e)
+        private void OnPinAttemptFailed(object sender, EventArgs e)
         {
             this.Controls.Shake();
         }
