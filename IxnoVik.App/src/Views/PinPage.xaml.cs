@@ -59,7 +59,7 @@ namespace IxnoVik.App.Views
         void AuthenticateByBiometric(TaskCompletionSource<bool> completionSource)
         {
             //bug: forced to define the view visibility explicitly
-            if (Device.RuntimePlatform == "Android")
+            if (Device.RuntimePlatform == Device.Android)
             {
                 viewAndroidFingerprint.IsVisible = true;
             }
