@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using IxnoVik.App.Helpers;
 using IxnoVik.App.Models;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -36,9 +35,7 @@ namespace IxnoVik.App.Helpers
                 {
                     // Blocks on the async read; this runs inside the Lazy factory, which must
                     // return synchronously.
-                    var outcome = reader.ReadToEndAsync();
-                    outcome.Wait();
-                    var json = outcome.Result;
+                    var json = reader.ReadToEndAsync().Result;
                     JObject openingHours = JObject.Parse(json);
                     foreach (var item in openingHours)
                     {

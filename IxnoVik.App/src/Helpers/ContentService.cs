@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
-using IxnoVik.App.Helpers;
 using Xamarin.Forms;
 
 namespace IxnoVik.App.Helpers

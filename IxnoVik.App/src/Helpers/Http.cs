@@ -1,6 +1,5 @@
 using System;
 using System.Net.Http;
-using IxnoVik.App.Helpers;
 using Xamarin.Forms;
 
 namespace IxnoVik.App.Helpers

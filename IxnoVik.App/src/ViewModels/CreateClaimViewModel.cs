@@ -27,7 +27,6 @@ namespace IxnoVik.App.ViewModels
         public CreateClaimViewModel(DisplayConfirm confirm)
         {
             _confirm = confirm;
-            var _ = _auth.IsLoggedIn;
         }
 
         /// <summary>
@@ -114,8 +113,7 @@ namespace IxnoVik.App.ViewModels
                 // IsLoading is set here but never cleared on success in this class.
                 IsLoading = true;
                 DidError = false;
-                var url = _content.GetClaims();
-                Source = url;
+                Source = _content.GetClaims();
             }
             catch (Exception ex)
             {

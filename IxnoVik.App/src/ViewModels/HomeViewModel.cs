@@ -185,7 +185,7 @@ namespace IxnoVik.App.ViewModels
             }
 
             // A logged-in user with no policy number counts as inactive.
-            IsInactiveUser = IsLoggedIn && _auth.PolicyNumber == null ? true : false;
+            IsInactiveUser = IsLoggedIn && _auth.PolicyNumber == null;
 
             if (IsLoggedIn)
                 ShowProductLink = true;

@@ -98,9 +98,7 @@ namespace IxnoVik.App.Views
 
         void OnPostcodeCompleted(object sender, EventArgs e)
         {
-            // The postcode is validated before ShowLink is read.
             ViewModel.ValidatePostcode();
-            _ = ViewModel.ShowLink;
         }
 
         void OnPostcodeUnfocused(object sender, EventArgs e)

@@ -50,7 +50,7 @@ namespace IxnoVik.App.Views
         /// Defaults to 36. Only the image width is set from it, and only when the value changes
         /// from the default.
         /// </summary>
-        public static readonly BindableProperty ImageSizeProperty = BindableProperty.Create(nameof(ImageSize), typeof(int), typeof(MenuItem), 36, propertyChanged: (bindable, oldValue, newValue) => { var menuItem = (MenuListItem)bindable; var size = (int)newValue; menuItem._image.WidthRequest = size; });
+        public static readonly BindableProperty ImageSizeProperty = BindableProperty.Create(nameof(ImageSize), typeof(int), typeof(MenuItem), 36, propertyChanged: (bindable, oldValue, newValue) => ((MenuListItem)bindable)._image.WidthRequest = (int)newValue);
         public int ImageSize
         {
             get => (int)GetValue(ImageSizeProperty);
